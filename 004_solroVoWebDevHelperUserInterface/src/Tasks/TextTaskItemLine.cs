@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace solroVo.WebDevHelper.UserInterface.Tasks {
+	/// <summary>
+	/// Task list line that shows a text item as a label with an optional image to its left.
+	/// </summary>
+	internal sealed class TextTaskItemLine : TaskItemLine {
+		private Label _label;
+		private Image _image;
+		private TextTaskItem _textItem;
+
+		public TextTaskItemLine(IServiceProvider serviceProvider, Control parentControl) : base(serviceProvider, parentControl) {
+			parentControl.FontChanged += new EventHandler(this.OnParentControlFontChanged);
+		}
+
+		public override void AddControls(List<Control> controls) {
+			_label = new Label();
+			_label.BackColor = Color.Transparent;
+			_label.TextAlign = ContentAlignment.MiddleLeft;
+			controls.Add(_label);
+		}
+
+		public override Size LayoutControls(int left, int top, int width, bool measureOnly) {
+			// Calculate label size.
+
+			Size labelSize = _label.GetPreferredSize(new Size(width - 26, int.MaxValue));
+
+			// Lines are at least 20 pixels high, or taller if the text or image needs it.
+			int height = Math.Max(20, labelSize.Height + 2);
+
+			if (_image != null)
+			{
+				height = Math.Max(height, _image.Height);
+			}
+
+			// Calculate label bounds.
+
+			if (!measureOnly) {
+				_label.Location = new Point(left + 26, top);
+				_label.Width = labelSize.Width;
+				_label.Height = height;
+				_label.BringToFront();
+			}
+
+			// Return total size.
+
+			return new Size(labelSize.Width + 26, height);
+		}
+
+		private void OnParentControlFontChanged(object sender, EventArgs e) {
+			this.UpdateFont();
+		}
+
+		public override void PaintLine(Graphics g, int lineWidth, int lineHeight) {
+			if (_image != null)
+			{
+				// The image is centered vertically in the line.
+				g.DrawImage(_image, new Point(5, (lineHeight - _image.Height) / 2));
+			}
+		}
+
+		private void UpdateFont() {
+			// The label null check covers only the heading branch. UpdateFont needs both the text
+			// item and the label to be set first.
+			if (_textItem.IsHeading && _label != null) {
+				_label.Font = new Font(this.ParentControl.Font, FontStyle.Bold);
+			}
+			else {
+				_label.Font = this.ParentControl.Font;
+			}
+		}
+
+		internal override void UpdateTaskItem(TaskList taskList, TaskItem taskItem, ToolTip toolTip) {
+			_textItem = (TextTaskItem)taskItem;
+
+			_label.Text = _textItem.Text;
+			this.UpdateFont();
+			toolTip.SetToolTip(_label, _textItem.Description);
+
+			_image = (_textItem.Image as Image);
+			// MakeTransparent changes the item's shared bitmap in place.
+			if (_image is Bitmap) {
+				((Bitmap)_image).MakeTransparent();
+			}
+		}
+	}
+}
