@@ -6,7 +6,7 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
-using Interop = solroVo.WebDevHelper.UserInterface.Interop;
+using Interop = solroVo.WebDevHelper.Interop;
 using HttpTools = solroVo.WebDevHelper.UserInterface.HttpTools;
 using PageTools = solroVo.WebDevHelper.UserInterface.PageTools;
 using ScriptTools = solroVo.WebDevHelper.UserInterface.ScriptTools;
@@ -398,7 +398,7 @@ namespace solroVo.WebDevHelper.UserInterface
 
 			Interop.IBHODocument document;
 			int hr = BarSite.GetDocument( out document );
-			if ( hr == NativeMethods.S_OK )
+			if ( hr == Interop.S_OK )
 			{
 				hr = document.GetScriptableObject( out objectModel );
 			}
@@ -896,7 +896,7 @@ namespace solroVo.WebDevHelper.UserInterface
 			}
 			else
 			{
-				return NativeMethods.S_OK;
+				return Interop.S_OK;
 			}
 		}
 
@@ -908,14 +908,14 @@ namespace solroVo.WebDevHelper.UserInterface
 		{
 			base.Dispose();
 
-			return NativeMethods.S_OK;
+			return Interop.S_OK;
 		}
 
 		int Interop.IBHOUserInterface.Update( int fDocumentAvailable )
 		{
 			UpdateUserInterface( fDocumentAvailable != 0 );
 
-			return NativeMethods.S_OK;
+			return Interop.S_OK;
 		}
 
 		#region InitializeComponent

@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-namespace solroVo.WebDevHelper.UserInterface
+namespace solroVo.WebDevHelper
 {
     /// <summary>
     /// Holds only constants and nested COM interface declarations; the private constructor keeps it
@@ -19,6 +19,12 @@ namespace solroVo.WebDevHelper.UserInterface
         /// for zero.
         /// </summary>
         public const int S_FALSE = 0x1;
+
+        /// <summary>
+        /// BOOL values for the int flags of the native interfaces.
+        /// </summary>
+        public const int TRUE = 1;
+        public const int FALSE = 0;
 
         /// <summary>
         /// The unchecked casts let these HRESULTs, whose high bit is set, be stored as negative

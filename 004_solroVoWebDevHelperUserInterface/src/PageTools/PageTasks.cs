@@ -22,7 +22,7 @@ namespace solroVo.WebDevHelper.UserInterface.PageTools {
         public static void CapturePage(IWin32Window owner, Interop.IBHOUserInterfaceSite site) {
             Interop.IBHODocument doc = null;
             int result = site.GetDocument(out doc);
-            if ((result == Interop.BHOPlugin.S_OK) && (doc != null)) {
+            if ((result == Interop.S_OK) && (doc != null)) {
                 string fileName = string.Empty;
                 doc.GetTitle(out fileName);
 
@@ -60,13 +60,13 @@ namespace solroVo.WebDevHelper.UserInterface.PageTools {
                         else {
                             result = doc.GetViewSize(out width, out height);
                         }
-                        if (result == Interop.BHOPlugin.S_OK) {
+                        if (result == Interop.S_OK) {
                             var bitmap = new Bitmap(width, height, PixelFormat.Format32bppArgb);
                             using (Graphics graphics = Graphics.FromImage(bitmap)) {
                                 IntPtr hdc = IntPtr.Zero;
                                 try {
                                     hdc = graphics.GetHdc();
-                                    site.CaptureImage(BHO.Preferences.ScreenshotFullPage ? Interop.BHOPlugin.TRUE : Interop.BHOPlugin.FALSE, hdc, width, height, 0, 0);
+                                    site.CaptureImage(BHO.Preferences.ScreenshotFullPage ? Interop.TRUE : Interop.FALSE, hdc, width, height, 0, 0);
                                 }
                                 finally {
                                     // The Graphics object cannot be used again until the handle is
@@ -107,16 +107,16 @@ namespace solroVo.WebDevHelper.UserInterface.PageTools {
         public static void ShowPageInformation(IWin32Window owner, Interop.IBHOUserInterfaceSite site) {
             Interop.IBHODocument doc = null;
             int result = site.GetDocument(out doc);
-            if ((result == Interop.BHOPlugin.S_OK) && (doc != null)) {
+            if ((result == Interop.S_OK) && (doc != null)) {
                 try {
                     // Modeless UI is turned off while the dialog is open and turned back on in the
                     // finally block, even if the form throws.
-                    site.EnableModelessUI(Interop.BHOPlugin.FALSE);
+                    site.EnableModelessUI(Interop.FALSE);
                     var infoForm = new PageInformationForm(doc);
                     infoForm.ShowDialog(owner);
                 }
                 finally {
-                    site.EnableModelessUI(Interop.BHOPlugin.TRUE);
+                    site.EnableModelessUI(Interop.TRUE);
                 }
                 doc = null;
             }

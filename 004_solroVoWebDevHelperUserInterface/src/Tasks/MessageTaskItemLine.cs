@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel.Design;
-using solroVo.WebDevHelper.UserInterface.Tasks.Design;
 
 namespace solroVo.WebDevHelper.UserInterface.Tasks {
     //--- class MessageTaskItemLine ---

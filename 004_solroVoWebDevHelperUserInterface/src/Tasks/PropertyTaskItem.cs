@@ -1,6 +1,5 @@
 using System;
 using System.Security.Permissions;
-using solroVo.WebDevHelper.UserInterface.Tasks.Design;
 
 namespace solroVo.WebDevHelper.UserInterface.Tasks {
 

@@ -297,6 +297,7 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks {
 		}
 
 		internal override void ShowControls() {
+			base.ShowControls();
 			// Disabled or read-only lines show a label; clicking it still moves focus to it.
 			if (IsReadOnly || !PropertyItem.Enabled) {
 				_readOnlyTextBoxLabel.Visible = true;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Specialized;
 using System.Security.Permissions;
-using solroVo.WebDevHelper.UserInterface.Tasks.Design;
 
 namespace solroVo.WebDevHelper.UserInterface.Tasks {
 

@@ -228,7 +228,10 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks
 					if (HScroll == true) {
 						HScroll = false;
 						HorizontalScroll.Visible = false;
-						ShowScrollBar (Handle, SB_HORZ, false);
+						// User32 is there only on Windows; elsewhere the two lines above hide it.
+						if (Environment.OSVersion.Platform == PlatformID.Win32NT) {
+							ShowScrollBar (Handle, SB_HORZ, false);
+						}
 					}
 				}
 		}

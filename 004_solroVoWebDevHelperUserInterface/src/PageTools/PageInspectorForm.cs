@@ -1,0 +1,6 @@
+namespace solroVo.WebDevHelper.UserInterface.PageTools {
+    internal sealed class PageInspectorForm : BHOChildForm {
+        public PageInspectorForm(BHOUserInterface owner) : base(owner) {
+        }
+    }
+}
