@@ -569,8 +569,7 @@ namespace solroVo.ScriptSharp.Web.Design.UI {
                 // is parsed.
                 _line = -1;
 
-                // Messages look like
-                // SciptletName.cs(8,1): error CS1006: Name of method is expected
+                // Messages about the scriptlet file look like "CS1002: ; expected (8,1)"
                 if (error.EndsWith(")")) {
                     int open = error.LastIndexOf("(");
                     // A "(" at index 0 is not taken as a location, so the whole message stays as

@@ -1,0 +1,160 @@
+#region Using Directives
+
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+
+#endregion
+
+namespace solroVo.ScriptSharp.Web.Design.UI {
+
+    /// <summary>
+    /// The text box that holds the code. It keeps its own undo and redo history of whole texts,
+    /// since Mono's text box undo restores wrong text.
+    /// </summary>
+    internal sealed class CodeEditor : TextBox {
+        private Stack<string> _undoTexts;
+        private Stack<string> _redoTexts;
+        private string _text;
+        private bool _restoring;
+
+        public CodeEditor() {
+            _undoTexts = new Stack<string>();
+            _redoTexts = new Stack<string>();
+            _text = String.Empty;
+
+            AcceptsReturn = true;
+            AcceptsTab = true;
+            BorderStyle = BorderStyle.None;
+            Font = new Font(FontFamily.GenericMonospace, 9F);
+            HideSelection = false;
+            Multiline = true;
+            ScrollBars = ScrollBars.Both;
+            WordWrap = false;
+        }
+
+        public bool CanCopy {
+            get {
+                return (SelectionLength != 0);
+            }
+        }
+
+        public bool CanCut {
+            get {
+                return (SelectionLength != 0);
+            }
+        }
+
+        public bool CanPaste {
+            get {
+                return Clipboard.ContainsText();
+            }
+        }
+
+        public bool CanRedo {
+            get {
+                return (_redoTexts.Count != 0);
+            }
+        }
+
+        public new bool CanUndo {
+            get {
+                return (_undoTexts.Count != 0);
+            }
+        }
+
+        public new void ClearUndo() {
+            _undoTexts.Clear();
+            _redoTexts.Clear();
+        }
+
+        /// <summary>
+        /// Selects the next occurrence of text after the selection, or before it when searching
+        /// up, starting again from the other end when none is left.
+        /// </summary>
+        public void Find(string text, bool matchCase, bool searchUp) {
+            StringComparison comparison = matchCase ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
+            string code = Text;
+            int index;
+            if (searchUp) {
+                index = (SelectionStart != 0) ? code.LastIndexOf(text, SelectionStart - 1, comparison) : -1;
+                if (index < 0) {
+                    index = code.LastIndexOf(text, comparison);
+                }
+            }
+            else {
+                index = code.IndexOf(text, SelectionStart + SelectionLength, comparison);
+                if (index < 0) {
+                    index = code.IndexOf(text, comparison);
+                }
+            }
+
+            if (index >= 0) {
+                Select(index, text.Length);
+                ScrollToCaret();
+            }
+        }
+
+        /// <summary>
+        /// Moves the caret to a zero-based line and column.
+        /// </summary>
+        public void Navigate(int line, int column) {
+            Select(GetFirstCharIndexFromLine(line) + column, 0);
+            ScrollToCaret();
+            Focus();
+        }
+
+        public void Redo() {
+            Restore(_redoTexts, _undoTexts);
+        }
+
+        public new void Undo() {
+            Restore(_undoTexts, _redoTexts);
+        }
+
+        protected override void OnTextChanged(EventArgs e) {
+            if (!_restoring) {
+                _undoTexts.Push(_text);
+                _redoTexts.Clear();
+            }
+            _text = Text;
+
+            base.OnTextChanged(e);
+        }
+
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData) {
+            // Ctrl+Z and Ctrl+Y use this editor's history rather than the text box's.
+            if (keyData == (Keys.Control | Keys.Z)) {
+                if (CanUndo) {
+                    Undo();
+                }
+                return true;
+            }
+            if (keyData == (Keys.Control | Keys.Y)) {
+                if (CanRedo) {
+                    Redo();
+                }
+                return true;
+            }
+            return base.ProcessCmdKey(ref msg, keyData);
+        }
+
+        private void Restore(Stack<string> from, Stack<string> to) {
+            string current = _text;
+            string text = from.Pop();
+            to.Push(current);
+
+            // The caret goes where the two texts first differ.
+            int index = 0;
+            while ((index < text.Length) && (index < current.Length) && (text[index] == current[index])) {
+                index++;
+            }
+
+            _restoring = true;
+            Text = text;
+            _restoring = false;
+            Select(index, 0);
+        }
+    }
+}
