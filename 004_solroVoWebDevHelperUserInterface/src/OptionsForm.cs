@@ -110,7 +110,7 @@ namespace solroVo.WebDevHelper.UserInterface
             Label filterLabel = new Label();
             filterLabel.AutoSize = true;
             filterLabel.Location = new Point(12, 12);
-            filterLabel.Text = "HTTP log filter (extensions such as \"js, css\", or a regular expression):";
+            filterLabel.Text = "Filter: extensions such as \"js, css\", or a regular expression";
             _httpToolsPage.Controls.Add(filterLabel);
             _httpLogFilterTextBox = new TextBox();
             _httpLogFilterTextBox.Location = new Point(12, 30);

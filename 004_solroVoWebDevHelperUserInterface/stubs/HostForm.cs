@@ -86,6 +86,7 @@ namespace solroVo.WebDevHelper.Host
         {
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uri);
             request.CookieContainer = _cookies;
+            StartLogItem(request);
             try
             {
                 response = (HttpWebResponse)request.GetResponse();
@@ -98,6 +99,7 @@ namespace solroVo.WebDevHelper.Host
                     throw;
                 }
             }
+            ConnectLogItem();
 
             MemoryStream body = new MemoryStream();
             using (Stream stream = response.GetResponseStream())
@@ -127,6 +129,7 @@ namespace solroVo.WebDevHelper.Host
                 byte[] body = Download(uri, out response);
                 _document = new HostDocument(this, response, body);
                 _pageTextBox.Text = _document.Text;
+                _pageTextBox.Select(0, 0);
                 _addressTextBox.Text = response.ResponseUri.AbsoluteUri;
 
                 _scriptSources.Clear();

@@ -5,7 +5,8 @@ using System.IO;
 namespace solroVo.WebDevHelper.UserInterface.HttpTools
 {
     /// <summary>
-    /// Holds a type, id and content triple; nothing in the viewers shown here creates or reads it.
+    /// Holds a type, id and content triple: one part of a partial-rendering response, as
+    /// PartialRenderingView splits it.
     /// </summary>
     internal sealed class PartialRenderingItem
     {
