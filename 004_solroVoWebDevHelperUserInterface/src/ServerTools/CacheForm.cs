@@ -344,6 +344,7 @@ namespace solroVo.WebDevHelper.UserInterface.ServerTools {
 							forceError = false;
 						} // if
 					} // if
+					response.Close();
 				} catch (Exception ex) {
 					message = ex.Message;
 				} // try
@@ -523,6 +524,7 @@ namespace solroVo.WebDevHelper.UserInterface.ServerTools {
 							forceError = !(bool) o;
 						} // if
 					} // if
+					response.Close();
 				} catch (Exception ex) {
 					message = ex.Message;
 				} // try
