@@ -218,26 +218,35 @@ namespace solroVo.WebDevHelper.UserInterface.Tests
             {
                 string page = "http://127.0.0.1:18139/Default.aspx";
                 WebClient client = new WebClient();
-                DateTime end = DateTime.Now.AddSeconds(60);
-                while (true)
+                Func<string> waitForPage = delegate
                 {
-                    try
+                    DateTime end = DateTime.Now.AddSeconds(60);
+                    while (true)
                     {
-                        client.DownloadString(page);
-                        break;
+                        try
+                        {
+                            return client.DownloadString(page);
+                        }
+                        catch (WebException) when (DateTime.Now < end)
+                        {
+                            Thread.Sleep(500);
+                        }
                     }
-                    catch (WebException) when (DateTime.Now < end)
-                    {
-                        Thread.Sleep(500);
-                    }
-                }
+                };
+                waitForPage();
                 string message = null;
-                UserInterfaceTests.WithDialog(delegate { ServerTasks.RestartApplication(null, DocInfo(page, new TestDocument())); }, delegate(Form box)
+                // Mono unloads the application at once, so now and then the restart's own reply is
+                // lost (see the README); the restart is then asked for again.
+                for (int attempt = 0; attempt < 5 && message != "The application was restarted."; attempt++)
                 {
-                    message = Field<string>(box, "msgbox_text");
-                });
+                    UserInterfaceTests.WithDialog(delegate { ServerTasks.RestartApplication(null, DocInfo(page, new TestDocument())); }, delegate(Form box)
+                    {
+                        message = Field<string>(box, "msgbox_text");
+                    });
+                    Thread.Sleep(1000);
+                }
                 Assert.Equal("The application was restarted.", message);
-                Assert.Contains("__VIEWSTATE", client.DownloadString(page));
+                Assert.Contains("__VIEWSTATE", waitForPage());
             }
             finally
             {
