@@ -97,10 +97,12 @@ namespace solroVo.ScriptSharp.Web.Design.UI {
         }
 
         /// <summary>
-        /// Moves the caret to a zero-based line and column.
+        /// Moves the caret to a zero-based line and column: a column before the line's start goes
+        /// to the start of the line, and a line past the end goes to the end of the text.
         /// </summary>
         public void Navigate(int line, int column) {
-            Select(GetFirstCharIndexFromLine(line) + column, 0);
+            int index = GetFirstCharIndexFromLine(line);
+            Select((index < 0) ? TextLength : index + Math.Max(column, 0), 0);
             ScrollToCaret();
             Focus();
         }

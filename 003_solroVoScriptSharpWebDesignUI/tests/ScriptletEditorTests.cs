@@ -232,6 +232,21 @@ namespace solroVo.ScriptSharp.Web.Design.Tests {
                 item.Selected = true;
                 Raise(Errors(form), "OnDoubleClick", EventArgs.Empty);
                 Assert.Equal(editor.Text.IndexOf("hello"), editor.SelectionStart);
+
+                // A line that no longer exists puts the caret at the end of the text.
+                editor.Text = "}";
+                Raise(Errors(form), "OnDoubleClick", EventArgs.Empty);
+                Assert.Equal(1, editor.SelectionStart);
+
+                // mcs reports some errors at column 0, before the line's start.
+                editor.Text = "int x;";
+                Click(form, "_compileButton");
+                item = Errors(form).Items[0];
+                Assert.Equal("1,0", item.SubItems[1].Text);
+                item.Selected = true;
+                Raise(Errors(form), "OnDoubleClick", EventArgs.Empty);
+                Assert.Equal(0, editor.SelectionStart);
+                Assert.True(form.Visible);
                 form.Close();
             }));
         }
