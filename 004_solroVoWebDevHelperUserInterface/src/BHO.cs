@@ -1,3 +1,4 @@
+using System;
 using Microsoft.Win32;
 
 namespace solroVo.WebDevHelper.UserInterface
@@ -45,12 +46,14 @@ namespace solroVo.WebDevHelper.UserInterface
         public int ScreenshotScale;
 
         /// <summary>
-        /// Set once the user has seen the update information.
+        /// Set once the user has seen the update information; Save then writes the date of the
+        /// check as UpdateCheckDate.
         /// </summary>
         public bool SaveUpdateCheckDate;
 
         /// <summary>
-        /// Text about a newer version; null when none is known.
+        /// Text about a newer version, read from the key where the update check leaves it; null
+        /// when the key holds none.
         /// </summary>
         public string UpdateInformation;
 
@@ -62,6 +65,7 @@ namespace solroVo.WebDevHelper.UserInterface
                 ExcludeHttpLogFilter = ReadBool(key, "ExcludeHttpLogFilter", false);
                 HideTrace = ReadBool(key, "HideTrace", false);
                 HttpLogFilter = (key == null) ? null : (string)key.GetValue("HttpLogFilter");
+                UpdateInformation = (key == null) ? null : (string)key.GetValue("UpdateInformation");
                 RegexHttpLogFilter = ReadBool(key, "RegexHttpLogFilter", false);
                 ScreenshotFullPage = ReadBool(key, "ScreenshotFullPage", false);
                 ScreenshotScale = (key == null) ? 100 : (int)key.GetValue("ScreenshotScale", 100);
@@ -88,6 +92,10 @@ namespace solroVo.WebDevHelper.UserInterface
                 key.SetValue("RegexHttpLogFilter", RegexHttpLogFilter ? 1 : 0);
                 key.SetValue("ScreenshotFullPage", ScreenshotFullPage ? 1 : 0);
                 key.SetValue("ScreenshotScale", ScreenshotScale);
+                if (SaveUpdateCheckDate)
+                {
+                    key.SetValue("UpdateCheckDate", DateTime.Now.ToString("s"));
+                }
             }
         }
     }

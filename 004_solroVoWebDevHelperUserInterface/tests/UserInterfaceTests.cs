@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using solroVo.WebDevHelper.UserInterface.HttpTools;
 using Xunit;
 
@@ -184,6 +185,50 @@ namespace solroVo.WebDevHelper.UserInterface.Tests
                 saved.ScreenshotFullPage = false;
                 saved.HideTrace = false;
                 saved.Save();
+            }
+        }
+
+        [Fact]
+        public void UpdateButtonShowsWhenThePreferencesKeyHoldsUpdateInformation()
+        {
+            // Each step opens the key anew: under Mono a key left open writes its old values back when closed.
+            const string KeyName = @"Software\solroVo\WebDevHelper";
+            FieldInfo preferences = typeof(BHO).GetField("_preferences", BindingFlags.Static | BindingFlags.NonPublic);
+            try
+            {
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(KeyName))
+                {
+                    key.SetValue("UpdateInformation", "Version 2");
+                }
+                preferences.SetValue(null, null);
+                using (TestBar bar = new TestBar(null))
+                {
+                    ToolStripButton update = bar.Get<ToolStripButton>("_updateButton");
+                    Assert.True(update.Visible);
+                    WithDialog(delegate { update.PerformClick(); }, delegate(Form message)
+                    {
+                        Assert.Equal(BHOResources.Title, message.Text);
+                    });
+                }
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(KeyName))
+                {
+                    Assert.NotNull(key.GetValue("UpdateCheckDate"));
+                    key.DeleteValue("UpdateInformation");
+                }
+                preferences.SetValue(null, null);
+                using (TestBar bar = new TestBar(null))
+                {
+                    Assert.False(bar.Get<ToolStripButton>("_updateButton").Visible);
+                }
+            }
+            finally
+            {
+                using (RegistryKey key = Registry.CurrentUser.CreateSubKey(KeyName))
+                {
+                    key.DeleteValue("UpdateInformation", false);
+                    key.DeleteValue("UpdateCheckDate", false);
+                }
+                preferences.SetValue(null, null);
             }
         }
 
