@@ -1,18 +1,16 @@
 using System;
-using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 
 namespace solroVo.WebDevHelper.UserInterface
 {
     /// <summary>
-    /// Shows the name and version of the Web Development Helper and a link to its project page.
+    /// Shows the name and version of the Web Development Helper.
     /// </summary>
     internal sealed class AboutForm : Form
     {
         private Label _titleLabel;
         private Label _versionLabel;
-        private LinkLabel _projectLinkLabel;
         private Button _okButton;
 
         public AboutForm()
@@ -25,7 +23,6 @@ namespace solroVo.WebDevHelper.UserInterface
         {
             _titleLabel = new Label();
             _versionLabel = new Label();
-            _projectLinkLabel = new LinkLabel();
             _okButton = new Button();
             SuspendLayout();
             //
@@ -43,20 +40,10 @@ namespace solroVo.WebDevHelper.UserInterface
             _versionLabel.Location = new Point(12, 34);
             _versionLabel.Name = "_versionLabel";
             //
-            // _projectLinkLabel
-            //
-            _projectLinkLabel.AutoSize = true;
-            _projectLinkLabel.Location = new Point(12, 56);
-            _projectLinkLabel.Name = "_projectLinkLabel";
-            _projectLinkLabel.TabIndex = 1;
-            _projectLinkLabel.TabStop = true;
-            _projectLinkLabel.Text = BHO.ProjectUrl;
-            _projectLinkLabel.LinkClicked += new LinkLabelLinkClickedEventHandler(OnProjectLinkLabelLinkClicked);
-            //
             // _okButton
             //
             _okButton.DialogResult = DialogResult.OK;
-            _okButton.Location = new Point(217, 84);
+            _okButton.Location = new Point(217, 62);
             _okButton.Name = "_okButton";
             _okButton.Size = new Size(75, 23);
             _okButton.TabIndex = 0;
@@ -66,10 +53,9 @@ namespace solroVo.WebDevHelper.UserInterface
             //
             AcceptButton = _okButton;
             CancelButton = _okButton;
-            ClientSize = new Size(304, 119);
+            ClientSize = new Size(304, 97);
             Controls.Add(_titleLabel);
             Controls.Add(_versionLabel);
-            Controls.Add(_projectLinkLabel);
             Controls.Add(_okButton);
             Font = new Font("Tahoma", 8.25F);
             FormBorderStyle = FormBorderStyle.FixedDialog;
@@ -82,11 +68,6 @@ namespace solroVo.WebDevHelper.UserInterface
             Text = "About " + BHOResources.Title;
             ResumeLayout(false);
             PerformLayout();
-        }
-
-        private void OnProjectLinkLabelLinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
-        {
-            Process.Start(BHO.ProjectUrl);
         }
     }
 }
