@@ -70,24 +70,15 @@ namespace solroVo.ScriptSharp.Web.Design.UI {
         }
 
         /// <summary>
-        /// Selects the next occurrence of text after the selection, or before it when searching
-        /// up, starting again from the other end when none is left.
+        /// Selects the next occurrence of text after the selection, starting again from the start
+        /// when none is left.
         /// </summary>
         public void Find(string text, bool matchCase, bool searchUp) {
             StringComparison comparison = matchCase ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
             string code = Text;
-            int index;
-            if (searchUp) {
-                index = (SelectionStart != 0) ? code.LastIndexOf(text, SelectionStart - 1, comparison) : -1;
-                if (index < 0) {
-                    index = code.LastIndexOf(text, comparison);
-                }
-            }
-            else {
-                index = code.IndexOf(text, SelectionStart + SelectionLength, comparison);
-                if (index < 0) {
-                    index = code.IndexOf(text, comparison);
-                }
+            int index = code.IndexOf(text, SelectionStart + SelectionLength, comparison);
+            if (index < 0) {
+                index = code.IndexOf(text, comparison);
             }
 
             if (index >= 0) {
