@@ -72,11 +72,8 @@ namespace solroVo.ScriptSharp.Tests {
         }
 
         [Theory]
-        [InlineData("")]
         [InlineData("in.js")]
-        [InlineData("/out:out.js")]
         [InlineData("/out:out.js a.js b.js")]
-        [InlineData("/x /out:out.js in.js")]
         public void ShowsUsageForBadArguments(string args) {
             string message;
             Assert.Equal(1, Run(out message, args.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)));

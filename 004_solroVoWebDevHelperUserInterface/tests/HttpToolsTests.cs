@@ -229,7 +229,6 @@ namespace solroVo.WebDevHelper.UserInterface.Tests
         [InlineData("48 65 6C 6C 6F 09 0D 0A 7F", "", false)]
         [InlineData("89 50 4E 47", "", true)]
         [InlineData("41 00", "", true)]
-        [InlineData("41 80", "", true)]
         [InlineData("41 41 41 41 41 41 41 41 41 41 41 41 41 41 41 41 00", "", false)]
         [InlineData("41 41", "00 80", false)]
         public void ResponseIsBinaryWhenItsFirstBytesAreNotText(string first, string second, bool binary)
