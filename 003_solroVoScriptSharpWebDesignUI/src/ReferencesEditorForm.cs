@@ -1,11 +1,8 @@
 #region Using Directives
 
 using System;
-using System.Collections;
 using System.Collections.Specialized;
-using System.Drawing;
 using System.Windows.Forms;
-using System.Windows.Forms.Design;
 
 #endregion
 
@@ -129,18 +126,6 @@ namespace solroVo.ScriptSharp.Web.Design.UI {
 
         public ReferencesEditorForm(IServiceProvider serviceProvider, StringCollection references) {
             InitializeComponent();
-
-            IUIService uiService = (IUIService)serviceProvider.GetService(typeof(IUIService));
-            if (uiService != null) {
-                IDictionary styles = uiService.Styles;
-                if (styles != null) {
-                    // As with the editor's renderer, the host's dialog font is optional.
-                    Font font = (Font)styles["DialogFont"];
-                    if (font != null) {
-                        Font = font;
-                    }
-                }
-            }
 
             _references = references;
             foreach (string reference in references) {

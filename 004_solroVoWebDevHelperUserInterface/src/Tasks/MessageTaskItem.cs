@@ -18,10 +18,6 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks {
 
 		//--- Constructors ---
 
-		public MessageTaskItem(MessageTaskItemType messageType, string text, string category, string description)
-			: this(messageType, text, category, description, null, null) {
-		}
-
 		public MessageTaskItem(MessageTaskItemType messageType, string text, string category, string description, string methodName, object userData)
 			: base(text, category, description) {
 			_messageType = messageType;
