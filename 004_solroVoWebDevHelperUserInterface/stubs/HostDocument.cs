@@ -10,8 +10,6 @@ namespace solroVo.WebDevHelper.Host
 {
     internal sealed partial class HostDocument : Interop.IBHODocument
     {
-        private const int E_NOTIMPL = unchecked((int)0x80004001);
-
         private HostForm _host;
         private HttpWebResponse _response;
         private byte[] _body;
@@ -43,11 +41,6 @@ namespace solroVo.WebDevHelper.Host
         internal Encoding Encoding
         {
             get { return _encoding; }
-        }
-
-        internal HtmlDocument Html
-        {
-            get { return _html; }
         }
 
         /// <summary>

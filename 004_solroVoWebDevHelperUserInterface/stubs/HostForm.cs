@@ -14,8 +14,6 @@ namespace solroVo.WebDevHelper.Host
 {
     internal sealed partial class HostForm : Form, Interop.IBHOUserInterfaceSite
     {
-        private const int E_NOTIMPL = unchecked((int)0x80004001);
-
         private TextBox _addressTextBox;
         private TextBox _pageTextBox;
         private Panel _barPanel;
@@ -71,11 +69,6 @@ namespace solroVo.WebDevHelper.Host
         internal TextBox PageView
         {
             get { return _pageTextBox; }
-        }
-
-        internal Dictionary<string, string> ScriptSources
-        {
-            get { return _scriptSources; }
         }
 
         /// <summary>
