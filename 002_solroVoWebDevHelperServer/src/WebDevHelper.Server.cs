@@ -225,11 +225,12 @@ namespace solroVo.WebDevHelper.Server
             _appRelativeUrl = _pageHandler.ResolveClientUrl("~/");
 
             Assembly assembly = _pageHandler.GetType().Assembly;
-            // The DebuggableAttribute on the page's compiled assembly is what marks the page as
-            // debug-built.
+            // A DebuggableAttribute on the page's compiled assembly that disables the JIT optimizer
+            // is what marks the page as debug-built; compilers put the attribute on optimized
+            // builds too.
             object[] attributes = assembly.GetCustomAttributes(typeof(DebuggableAttribute), true);
 
-            if (attributes != null && attributes.Length > 0)
+            if (attributes != null && attributes.Length > 0 && ((DebuggableAttribute) attributes[0]).IsJITOptimizerDisabled)
             {
                _indicators = DebugIndicator;
             }
