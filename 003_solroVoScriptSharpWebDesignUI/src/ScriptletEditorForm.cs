@@ -448,7 +448,12 @@ namespace solroVo.ScriptSharp.Web.Design.UI {
             bool result = _project.Compile(errors);
             if (result) {
                 IUIService uiService = (IUIService)_scriptlet.Site.GetService(typeof(IUIService));
-                uiService.ShowMessage("The code compiled successfully.", "Compile");
+                if (uiService != null) {
+                    uiService.ShowMessage("The code compiled successfully.", "Compile");
+                }
+                else {
+                    MessageBox.Show(this, "The code compiled successfully.", "Compile");
+                }
             }
             else {
                 _errorsListView.BeginUpdate();
@@ -529,6 +534,7 @@ namespace solroVo.ScriptSharp.Web.Design.UI {
                 _project.Refresh();
                 _collectionsChanged = true;
             }
+            form.Dispose();
         }
 
         private void OnReplaceButtonClick(object sender, EventArgs e) {
