@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Threading;
 using System.Web.UI;
@@ -28,6 +29,10 @@ namespace solroVo.WebDevHelper.UserInterface.Tests
                 if (part is string)
                 {
                     writer.Write((string)part);
+                }
+                else if (part is byte[])
+                {
+                    writer.Write((byte[])part);
                 }
                 else
                 {
@@ -58,6 +63,34 @@ namespace solroVo.WebDevHelper.UserInterface.Tests
             {
                 Application.DoEvents();
             }
+        }
+
+        /// <summary>
+        /// Answers each request at prefix with reply's bytes until the listener is stopped.
+        /// </summary>
+        private static HttpListener Serve(string prefix, Func<HttpListenerContext, byte[]> reply)
+        {
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add(prefix);
+            listener.Start();
+            Thread server = new Thread(delegate()
+            {
+                try
+                {
+                    while (true)
+                    {
+                        HttpListenerContext context = listener.GetContext();
+                        context.Response.Close(reply(context), false);
+                    }
+                }
+                catch (Exception)
+                {
+                    // The listener was stopped.
+                }
+            });
+            server.IsBackground = true;
+            server.Start();
+            return listener;
         }
 
         private static void Render(StringBuilder text, ICollection tokens, string indent)
@@ -91,6 +124,23 @@ namespace solroVo.WebDevHelper.UserInterface.Tests
                 + "    Type\n      Type Add\n        Name: My.Widget\n    Type\n      Type Reference\n        Index: 4 -> My.Widget\n"
                 + "  Array\n    Type Reference\n      Index: 2 -> System.String\n    Count: 2\n    True\n    Empty String\n"
                 + "ViewState Hash\n", tree.ToString());
+        }
+
+        [Fact]
+        public void ViewStateViewerOnlyParsesBinarySerializedData()
+        {
+            MemoryStream payload = new MemoryStream();
+            new BinaryFormatter().Serialize(payload, new Version(1, 2));
+            byte[] state = Bytes(0xFF, 1, 0x32, (payload.Length & 0x7F) | 0x80, payload.Length >> 7, payload.ToArray());
+            TestDocument document = new TestDocument().AddElement("__VIEWSTATE", "value", Convert.ToBase64String(state));
+            StringBuilder tree = new StringBuilder();
+            UserInterfaceTests.WithDialog(delegate { ServerTasks.ShowState(null, DocInfo("http://localhost/Default.aspx", document)); }, delegate(Form form)
+            {
+                Assert.Equal(string.Empty, Field<Label>(form, "_messageLabel").Text);
+                Assert.Null(Field<object>(form, "_decodedObject"));
+                Render(tree, Field<ArrayList>(form, "_tokenList"), string.Empty);
+            });
+            Assert.Equal("Format Identifier: 0xFF\nVersion: 1\nBinary Serialized\n  Length: " + payload.Length + "\nViewState Hash\n", tree.ToString());
         }
 
         [Theory]
@@ -152,28 +202,12 @@ namespace solroVo.WebDevHelper.UserInterface.Tests
         public void CacheViewerListsDeletesAndRefreshes()
         {
             ArrayList requests = ArrayList.Synchronized(new ArrayList());
-            HttpListener listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:18129/");
-            listener.Start();
-            Thread server = new Thread(delegate()
+            HttpListener listener = Serve("http://127.0.0.1:18129/", delegate(HttpListenerContext context)
             {
-                try
-                {
-                    while (true)
-                    {
-                        HttpListenerContext context = listener.GetContext();
-                        requests.Add(context.Request.Url.PathAndQuery);
-                        context.Response.Close(context.Request.Url.Query.Length != 0 ? Bytes(0xFF, 1, 0x67)
-                            : Bytes(0xFF, 1, 0x16, 2, 0x10, 0x05, "Count", 0x05, "System.Int32", 0x05, "42", 0x10, 0x05, "Greeting", 0x05, "System.String", 0x05, "Hello"), false);
-                    }
-                }
-                catch (Exception)
-                {
-                    // The listener was stopped.
-                }
+                requests.Add(context.Request.Url.PathAndQuery);
+                return context.Request.Url.Query.Length != 0 ? Bytes(0xFF, 1, 0x67)
+                    : Bytes(0xFF, 1, 0x16, 2, 0x10, 0x05, "Count", 0x05, "System.Int32", 0x05, "42", 0x10, 0x05, "Greeting", 0x05, "System.String", 0x05, "Hello");
             });
-            server.IsBackground = true;
-            server.Start();
             try
             {
                 string message = null;
@@ -199,6 +233,42 @@ namespace solroVo.WebDevHelper.UserInterface.Tests
                 Assert.Equal(new object[] { "/app/DevInfo.Cache.axd", "/app/DevInfo.Cache.axd?name=Count", "/app/DevInfo.Cache.axd" }, requests.ToArray());
                 Assert.Equal("The item named 'Count' was removed from cache.", message);
                 Assert.Equal(new[] { 2, 1, 2 }, new[] { listed, afterDelete, afterRefresh });
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void CacheViewerReleasesRepliesItCannotRead()
+        {
+            int served = 0;
+            // After the first list, each reply is a list of pairs, which the viewer can't read.
+            HttpListener listener = Serve("http://127.0.0.1:18130/", delegate
+            {
+                return served++ == 0 ? Bytes(0xFF, 1, 0x16, 1, 0x10, 0x05, "Count", 0x05, "System.Int32", 0x05, "42")
+                    : Bytes(0xFF, 1, 0x16, 2, 0x0F, 0x05, "a", 0x05, "b", 0x0F, 0x05, "c", 0x05, "d");
+            });
+            try
+            {
+                ArrayList messages = new ArrayList();
+                UserInterfaceTests.WithDialog(delegate { ServerTasks.ShowCache(null, DocInfo("http://127.0.0.1:18130/Default.aspx", new TestDocument())); }, delegate(Form form)
+                {
+                    typeof(Form).GetMethod("OnActivated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { EventArgs.Empty });
+                    ListView list = TestBar.Find<ListView>(form);
+                    Pump(delegate { return list.Items.Count != 0; });
+                    list.Items[0].Selected = true;
+                    foreach (string button in new string[] { "&Delete", "&Delete", "&Refresh", "&Refresh", "&Refresh" })
+                    {
+                        UserInterfaceTests.WithDialog(delegate { ((Button)TestBar.FindControl(form, button)).PerformClick(); Application.DoEvents(); }, delegate(Form box)
+                        {
+                            messages.Add(Field<string>(box, "msgbox_text"));
+                        });
+                    }
+                });
+                Assert.Equal(5, messages.Count);
+                Assert.All(messages.ToArray(), delegate(object message) { Assert.Equal("The response contains an unexpected value.", message); });
             }
             finally
             {

@@ -325,8 +325,9 @@ namespace solroVo.WebDevHelper.UserInterface.ServerTools {
 				// Stays true unless an array list is parsed, so a null or boolean response also
 				// reports the generic error.
 				bool forceError = true;
+				HttpWebResponse response = null;
 				try {
-					HttpWebResponse response = (HttpWebResponse) request.GetResponse();
+					response = (HttpWebResponse) request.GetResponse();
 					// GetResponse usually throws for error statuses. This check covers responses
 					// that arrive without throwing but are not OK.
 					if (response.StatusCode != HttpStatusCode.OK) {
@@ -344,9 +345,12 @@ namespace solroVo.WebDevHelper.UserInterface.ServerTools {
 							forceError = false;
 						} // if
 					} // if
-					response.Close();
 				} catch (Exception ex) {
 					message = ex.Message;
+				} finally {
+					// Closed also when the reply can't be read, which frees its pooled connection.
+					if (response != null)
+						response.Close();
 				} // try
 				if (forceError) {
 					if (message == null)
@@ -512,8 +516,9 @@ namespace solroVo.WebDevHelper.UserInterface.ServerTools {
 				request.UseDefaultCredentials = true;
 				string message = null;
 				bool forceError = true;
+				HttpWebResponse response = null;
 				try {
-					HttpWebResponse response = (HttpWebResponse) request.GetResponse();
+					response = (HttpWebResponse) request.GetResponse();
 					if (response.StatusCode != HttpStatusCode.OK) {
 						message = "The returned HTTP status was " + response.StatusDescription + ".";
 					} else {
@@ -524,9 +529,12 @@ namespace solroVo.WebDevHelper.UserInterface.ServerTools {
 							forceError = !(bool) o;
 						} // if
 					} // if
-					response.Close();
 				} catch (Exception ex) {
 					message = ex.Message;
+				} finally {
+					// Closed also when the reply can't be read, which frees its pooled connection.
+					if (response != null)
+						response.Close();
 				} // try
 				MessageBoxIcon icon;
 				if (forceError) {

@@ -69,10 +69,21 @@ namespace solroVo.WebDevHelper.UserInterface.ServerTools {
 		IList _typeList;
 		int _stringTableCount;
 		string[] _stringList;
+		bool _binarySerializedData;
 
 
 
 		public ObjectStateTokenDeserializer() {
+		}
+
+
+
+		/// <summary>
+		/// Whether the view state read last holds binary serialized data, which only a
+		/// deserializer that creates objects of the types the data names can turn into objects.
+		/// </summary>
+		public bool HasBinarySerializedData {
+			get { return _binarySerializedData; }
 		}
 
 
@@ -138,6 +149,7 @@ namespace solroVo.WebDevHelper.UserInterface.ServerTools {
 
 			_stringList = new string[StringTableSize];
 			_stringTableCount = 0;
+			_binarySerializedData = false;
 
 			ArrayList result = new ArrayList();
 			byte tokenIdentifier = reader.ReadByte();
@@ -288,9 +300,9 @@ namespace solroVo.WebDevHelper.UserInterface.ServerTools {
 
 			case Token_Char: {
 					TokenInfo tokenChar = new TokenInfo( TokenType.ControlToken, "Character");
-					// Counted as 2 bytes. A BinaryReader char read actually takes 1 to 3 UTF-8
-					// bytes.
-					tokenChar.AddToken( new TokenInfo( TokenType.ContentToken, "Value: '" + reader.ReadChar() + "'", 2));
+					// A BinaryReader char read takes 1 to 3 UTF-8 bytes.
+					char c = reader.ReadChar();
+					tokenChar.AddToken( new TokenInfo( TokenType.ContentToken, "Value: '" + c + "'", Encoding.UTF8.GetByteCount(new char[] { c })));
 					return tokenChar;
 				}
 
@@ -425,6 +437,7 @@ namespace solroVo.WebDevHelper.UserInterface.ServerTools {
 
 			case Token_BinarySerialized: {
 					TokenInfo tokenBinarySerialized = new TokenInfo(TokenType.ControlToken, "Binary Serialized");
+					_binarySerializedData = true;
 					int dataLength = reader.ReadEncodedInt32();
 					// The size is the payload length only. The bytes of the length prefix are not
 					// counted.

@@ -380,8 +380,12 @@ Click Yes to visit my blog topics around view state.";
             ObjectStateTokenDeserializer parser = new ObjectStateTokenDeserializer();
             _tokenList = parser.Deserialize(stateData, out tokenLength);
 
-            ObjectStateFormatter formatter = new ObjectStateFormatter();
-            _decodedObject = formatter.Deserialize(stateData);
+            // The framework's formatter creates binary serialized objects of whatever types the
+            // page's author wrote into the view state, so such view state is only parsed.
+            if (!parser.HasBinarySerializedData) {
+              ObjectStateFormatter formatter = new ObjectStateFormatter();
+              _decodedObject = formatter.Deserialize(stateData);
+            }
           }
           catch {
             _messageLabel.Text = "There was an unknown error parsing and decoding the viewstate.";
