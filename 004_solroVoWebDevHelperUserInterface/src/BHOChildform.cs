@@ -28,10 +28,13 @@ namespace solroVo.WebDevHelper.UserInterface
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
             base.OnClosing (e);
-            // Unregister after base handling; the owner reference is then cleared, so the property
-            // returns null afterwards.
-            _owner.RemoveChildForm(this);
-            _owner = null;
+            // Unregister after base handling, unless a handler cancelled the close; the owner
+            // reference is then cleared, so the property returns null afterwards.
+            if (!e.Cancel)
+            {
+                _owner.RemoveChildForm(this);
+                _owner = null;
+            }
         }
     }
 }

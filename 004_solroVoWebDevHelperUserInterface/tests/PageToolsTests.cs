@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -115,6 +116,13 @@ namespace solroVo.WebDevHelper.UserInterface.Tests
                 document.Nodes[0] = new TestNode("HTML", "next");
                 bar.Update();
                 Assert.Equal(new string[] { "<HTML id=\"next\">" }, NodeTexts(tree.Nodes));
+
+                // A close that a Closing handler cancels leaves the inspector open and known to the bar.
+                CancelEventHandler cancel = delegate(object sender, CancelEventArgs e) { e.Cancel = true; };
+                inspector.Closing += cancel;
+                inspector.Close();
+                inspector.Closing -= cancel;
+                Assert.Same(inspector, bar.Get<Form>("_pageInspectorForm"));
                 inspector.Close();
             }
         }

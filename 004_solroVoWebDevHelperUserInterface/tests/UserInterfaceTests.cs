@@ -1,8 +1,12 @@
 using System;
+using System.Collections;
+using System.ComponentModel.Design;
+using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using solroVo.WebDevHelper.UserInterface.HttpTools;
+using solroVo.WebDevHelper.UserInterface.Tasks;
 using Xunit;
 
 namespace solroVo.WebDevHelper.UserInterface.Tests
@@ -41,6 +45,21 @@ namespace solroVo.WebDevHelper.UserInterface.Tests
                 };
                 timer.Start();
                 show();
+            }
+        }
+
+        private sealed class TestTaskList : TaskList
+        {
+            public TaskItem[] Items;
+
+            public string Secret
+            {
+                get { return "abc"; }
+            }
+
+            public override ICollection GetTaskItems()
+            {
+                return Items;
             }
         }
 
@@ -147,6 +166,51 @@ namespace solroVo.WebDevHelper.UserInterface.Tests
                 Assert.True(bar.Get<Panel>("_consoleTextPanel").Visible);
                 Assert.False(bar.Get<ListView>("_consoleListView").Visible);
             }
+        }
+
+        [Fact]
+        public void TaskPanelMasksProtectedValuesAndPaintsAfterLosingLines()
+        {
+            PropertyTaskItem secret = new PropertyTaskItem("Secret", "Secret", "Tasks");
+            secret.IsProtected = true;
+            TestTaskList list = new TestTaskList();
+            list.Items = new TaskItem[] { secret, new MethodTaskItem("Clear", "Clear", "Tasks", null), new MethodTaskItem("Copy", "Copy", "Tasks", null) };
+            TaskListCollection lists = new TaskListCollection();
+            lists.Add(list);
+            using (Form form = new Form())
+            using (Bitmap bitmap = new Bitmap(300, 300))
+            using (Graphics graphics = Graphics.FromImage(bitmap))
+            {
+                TaskPanel panel = new TaskPanel(new ServiceContainer());
+                panel.Dock = DockStyle.Fill;
+                form.Controls.Add(panel);
+                form.Show();
+                panel.UpdateTasks(lists);
+                panel.PerformLayout();
+                // The property has no setter, so its value shows on the read-only label.
+                Assert.NotNull(TestBar.FindControl(panel, "\u25CF\u25CF\u25CF"));
+                Assert.Null(TestBar.FindControl(panel, "abc"));
+
+                list.Items = new TaskItem[] { list.Items[1] };
+                panel.UpdateTasks(lists);
+                typeof(Control).GetMethod("OnPaint", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panel, new object[] { new PaintEventArgs(graphics, panel.ClientRectangle) });
+            }
+        }
+
+        [Fact]
+        public void AlertsPanelHandsEachListWithMoreAlertsToThePopUpOnce()
+        {
+            TestTaskList list = new TestTaskList();
+            list.Items = new TaskItem[4];
+            for (int i = 0; i < list.Items.Length; i++)
+            {
+                list.Items[i] = new MessageTaskItem(MessageTaskItemType.Warning, "Alert " + i, "Alerts", null, null, null);
+            }
+            TaskListCollection lists = new TaskListCollection();
+            lists.Add(list);
+            AlertsPanel panel = new AlertsPanel(new ServiceContainer());
+            panel.UpdateTasks(lists);
+            Assert.Equal(new TaskList[] { list }, (TaskListCollection)typeof(AlertsPanel).GetField("_excessMessages", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel));
         }
 
         [Fact]

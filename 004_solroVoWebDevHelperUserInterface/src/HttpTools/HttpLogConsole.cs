@@ -156,6 +156,11 @@ namespace solroVo.WebDevHelper.UserInterface.HttpTools
             // HttpLog.Logs as it is now.
             listView.Columns.Clear();
             listView.Items.Clear();
+            // Items queued before the last deactivation are in HttpLog.Logs too.
+            lock(_newItemsList)
+            {
+                _newItemsList.Clear();
+            }
             listView.Columns.AddRange(new ColumnHeader[] {
                                                              _urlColumn,
                                                              _statusColumn,

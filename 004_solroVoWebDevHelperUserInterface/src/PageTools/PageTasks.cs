@@ -46,6 +46,7 @@ namespace solroVo.WebDevHelper.UserInterface.PageTools {
                 fileDialog.Title = "Save Screenshot";
                 fileDialog.ValidateNames = true;
                 if (fileDialog.ShowDialog(owner) == DialogResult.OK) {
+                    Bitmap bitmap = null;
                     try {
                         // Paired with EndCaptureImage in the finally block, so the site is
                         // restored even if capture or saving throws.
@@ -61,7 +62,7 @@ namespace solroVo.WebDevHelper.UserInterface.PageTools {
                             result = doc.GetViewSize(out width, out height);
                         }
                         if (result == Interop.S_OK) {
-                            var bitmap = new Bitmap(width, height, PixelFormat.Format32bppArgb);
+                            bitmap = new Bitmap(width, height, PixelFormat.Format32bppArgb);
                             using (Graphics graphics = Graphics.FromImage(bitmap)) {
                                 IntPtr hdc = IntPtr.Zero;
                                 try {
@@ -93,10 +94,13 @@ namespace solroVo.WebDevHelper.UserInterface.PageTools {
                                 bitmap = scaledBitmap;
                             }
                             bitmap.Save(fileDialog.FileName, ImageFormat.Png);
-                            bitmap.Dispose();
                         }
                     }
                     finally {
+                        // Also when capturing or saving throws.
+                        if (bitmap != null) {
+                            bitmap.Dispose();
+                        }
                         site.EndCaptureImage();
                         doc = null;
                     }

@@ -65,9 +65,9 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks
 	
 				if (_messageTaskCount < 3) {
 					return true;
-				} else {
-					// The owning task list is stored for the pop-up, once per excess message, so a
-					// list may appear more than once.
+				} else if (_excessMessages.Contains (taskList) == false) {
+					// The owning task list is stored for the pop-up once, however many of its
+					// messages are in excess.
 					_excessMessages.Add (taskList);
 				}
 			}

@@ -280,9 +280,9 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks {
 
 		protected override void OnValueChanged() {
 			string valueText = PropertyDescriptor.Converter.ConvertToString(this.Value);
-			// Editable protected values use the password character instead; read-only ones are
-			// masked here, keeping the length.
-			if (PropertyItem.IsReadOnly && PropertyItem.IsProtected) {
+			// Editable protected values use the password character instead; on the read-only label
+			// (read-only or disabled lines) they are masked here, keeping the length.
+			if ((_editControl == _readOnlyTextBoxLabel) && PropertyItem.IsProtected) {
 				valueText = new string('●', valueText.Length);
 			}
 			_editControl.Text = valueText;

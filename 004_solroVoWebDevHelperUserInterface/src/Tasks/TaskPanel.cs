@@ -589,11 +589,12 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks
 					}
 				} finally {
 					UpdateEditXPos ();
-					// Cleared before OnTasksUpdated so overrides run with layout enabled;
-					// ResumeLayout(false) defers layout until later.
+					// Cleared before OnTasksUpdated so overrides run with layout enabled; the
+					// pending layout then runs, so the line heights match the new lines before
+					// they are painted.
 					_updatingTasks = false;
 					OnTasksUpdated ();
-					ResumeLayout (false);
+					ResumeLayout (true);
 				}
 				
 				Invalidate ();

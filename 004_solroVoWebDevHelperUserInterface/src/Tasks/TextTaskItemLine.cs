@@ -52,7 +52,10 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks {
 		}
 
 		private void OnParentControlFontChanged(object sender, EventArgs e) {
-			this.UpdateFont();
+			// Before the first UpdateTaskItem there is no item; that call sets the font.
+			if (_textItem != null) {
+				this.UpdateFont();
+			}
 		}
 
 		public override void PaintLine(Graphics g, int lineWidth, int lineHeight) {
