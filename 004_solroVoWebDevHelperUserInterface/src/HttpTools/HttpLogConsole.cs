@@ -63,6 +63,10 @@ namespace solroVo.WebDevHelper.UserInterface.HttpTools
             HttpLog.Clear();
             ListView listView = (ListView)Console;
             listView.Items.Clear();
+            lock(_newItemsList)
+            {
+                _newItemsList.Clear();
+            }
         }
 
         private ListViewItem CreateListViewItem(HttpLogItem logItem)
@@ -300,8 +304,10 @@ namespace solroVo.WebDevHelper.UserInterface.HttpTools
             {
                 ListViewItem listViewItem = listView.SelectedItems[0];
                 HttpLogItem logItem = (HttpLogItem)listViewItem.Tag;
-                HttpLogForm form = new HttpLogForm(listView);
-                form.ShowDialog(Bar);
+                using (HttpLogForm form = new HttpLogForm(listView))
+                {
+                    form.ShowDialog(Bar);
+                }
             }
         }        
     }

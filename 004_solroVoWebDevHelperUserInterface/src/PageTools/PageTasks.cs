@@ -116,8 +116,9 @@ namespace solroVo.WebDevHelper.UserInterface.PageTools {
                     // Modeless UI is turned off while the dialog is open and turned back on in the
                     // finally block, even if the form throws.
                     site.EnableModelessUI(Interop.FALSE);
-                    var infoForm = new PageInformationForm(doc);
-                    infoForm.ShowDialog(owner);
+                    using (var infoForm = new PageInformationForm(doc)) {
+                        infoForm.ShowDialog(owner);
+                    }
                 }
                 finally {
                     site.EnableModelessUI(Interop.TRUE);

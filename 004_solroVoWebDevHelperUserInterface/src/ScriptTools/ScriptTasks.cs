@@ -14,9 +14,11 @@ namespace solroVo.WebDevHelper.UserInterface.ScriptTools
 
         public static void ShowClassBrowser(IWin32Window parentWindow, object rootObject)
         {
-            ScriptBrowserForm form = new ScriptBrowserForm(rootObject);
-            // Modal, so this returns only after the browser window closes.
-            form.ShowDialog(parentWindow);
+            using (ScriptBrowserForm form = new ScriptBrowserForm(rootObject))
+            {
+                // Modal, so this returns only after the browser window closes.
+                form.ShowDialog(parentWindow);
+            }
         }
     }
 }

@@ -439,9 +439,8 @@ namespace solroVo.WebDevHelper.UserInterface.ServerTools {
 					TokenInfo tokenBinarySerialized = new TokenInfo(TokenType.ControlToken, "Binary Serialized");
 					_binarySerializedData = true;
 					int dataLength = reader.ReadEncodedInt32();
-					// The size is the payload length only. The bytes of the length prefix are not
-					// counted.
-					tokenBinarySerialized.AddToken( new TokenInfo( TokenType.ContentToken, "Length: " + dataLength, dataLength));
+					// The size is the length prefix and the payload.
+					tokenBinarySerialized.AddToken( new TokenInfo( TokenType.ContentToken, "Length: " + dataLength, GetSize(dataLength) + dataLength));
 					byte[] data = new byte[dataLength];
 					if (dataLength != 0) {
 						// The payload is read just to move past it. Read may return fewer bytes

@@ -113,6 +113,8 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks
 				flyout.ShowDialog (_linkLabel);
 			} finally {
 				flyout.UnhookMouse();
+				// Also disposes the hosted panel.
+				flyout.Dispose();
 			}
 		}
 

@@ -37,7 +37,7 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks {
 				// Width and height are clamped to system minimums so a tiny hosted control still
 				// yields a usable window.
 				int width = Math.Max(_hostedControl.Width, SystemInformation.MinimumWindowSize.Width);
-				int height = Math.Max(_hostedControl.Height, SystemInformation.MinimizedWindowSize.Height);
+				int height = Math.Max(_hostedControl.Height, SystemInformation.MinimumWindowSize.Height);
 
 				// A non-empty border color is drawn by padding the form by one pixel and showing
 				// its back color around the hosted control, so each dimension grows by two.

@@ -14,6 +14,7 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks {
 		GroupTaskItem _taskItem;
 
 		Label _label;
+		Font _headingFont;
 		PictureBox _pictureBox;
 		static Image _expandImage;
 		static Image _collapseImage;
@@ -102,12 +103,18 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks {
 
 
 		private void UpdateFont( ) {
+			Font oldHeadingFont = _headingFont;
 			if (_taskItem.IsHeading) {
-				// A new bold font is created on every call. The parent's own font is shared by
-				// reference.
-				_label.Font = new Font( ParentControl.Font, FontStyle.Bold);
+				// A new bold font is created on every call, and the previous one is released. The
+				// parent's own font is shared by reference.
+				_headingFont = new Font( ParentControl.Font, FontStyle.Bold);
+				_label.Font = _headingFont;
 			} else {
+				_headingFont = null;
 				_label.Font = ParentControl.Font;
+			}
+			if (oldHeadingFont != null) {
+				oldHeadingFont.Dispose( );
 			}
 		}
 

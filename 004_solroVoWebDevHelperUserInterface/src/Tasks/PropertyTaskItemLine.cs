@@ -71,8 +71,8 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks {
 
 		/// <summary>
 		/// Pushes a new value to the task list. Reentrant calls, including any made while
-		/// OnValueChanged refreshes the display, are ignored. An exception leaves _value and the
-		/// display unchanged.
+		/// OnValueChanged refreshes the display, are ignored. An exception leaves _value unchanged,
+		/// and the display shows it again.
 		/// </summary>
 		protected void SetValue(object newValue) {
 			if (_pushingValue) return;
@@ -96,7 +96,8 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks {
 					OnValueChanged();
 				}
 			} catch {
-				// ignore...
+				// The value that was not taken is replaced by the stored one.
+				OnValueChanged();
 			} finally {
 				_pushingValue = false;
 			}

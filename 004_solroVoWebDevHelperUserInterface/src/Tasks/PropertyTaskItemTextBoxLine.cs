@@ -20,7 +20,8 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks {
 
 		private Size _textBoxSize;
 
-		private Brush _disabledBrush;
+		// One brush, shared by every line.
+		private static Brush _disabledBrush;
 
 		#endregion
 
@@ -286,6 +287,8 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks {
 				valueText = new string('●', valueText.Length);
 			}
 			_editControl.Text = valueText;
+			// The box now shows the stored value, so there is nothing to push.
+			_textBoxDirty = false;
 		}
 
 		#endregion

@@ -10,6 +10,7 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks {
 	/// </summary>
 	internal sealed class TextTaskItemLine : TaskItemLine {
 		private Label _label;
+		private Font _headingFont;
 		private Image _image;
 		private TextTaskItem _textItem;
 
@@ -68,12 +69,18 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks {
 
 		private void UpdateFont() {
 			// The label null check covers only the heading branch. UpdateFont needs both the text
-			// item and the label to be set first.
+			// item and the label to be set first. The bold font of the previous call is released.
+			Font oldHeadingFont = _headingFont;
 			if (_textItem.IsHeading && _label != null) {
-				_label.Font = new Font(this.ParentControl.Font, FontStyle.Bold);
+				_headingFont = new Font(this.ParentControl.Font, FontStyle.Bold);
+				_label.Font = _headingFont;
 			}
 			else {
+				_headingFont = null;
 				_label.Font = this.ParentControl.Font;
+			}
+			if (oldHeadingFont != null) {
+				oldHeadingFont.Dispose();
 			}
 		}
 
