@@ -242,13 +242,13 @@ namespace solroVo.WebDevHelper.UserInterface
 			{
 				// Modeless UI on the host is turned off while a modal dialog is open and always
 				// turned back on in the finally block, even if the dialog throws.
-				BarSite.EnableModelessUI( 0 );
+				BarSite.EnableModelessUI( Interop.FALSE );
 				AboutForm form = new AboutForm();
 				form.ShowDialog( this );
 			}
 			finally
 			{
-				BarSite.EnableModelessUI( 1 );
+				BarSite.EnableModelessUI( Interop.TRUE );
 			}
 		}
 
@@ -259,7 +259,7 @@ namespace solroVo.WebDevHelper.UserInterface
 			ToolStripMenuItem item = (ToolStripMenuItem) sender;
 			try
 			{
-				BarSite.EnableModelessUI( 0 );
+				BarSite.EnableModelessUI( Interop.FALSE );
 				MessageBox.Show( this,
 					(string) item.Tag,
 					BHOResources.Title,
@@ -268,7 +268,7 @@ namespace solroVo.WebDevHelper.UserInterface
 			}
 			finally
 			{
-				BarSite.EnableModelessUI( 1 );
+				BarSite.EnableModelessUI( Interop.TRUE );
 			}
 		}
 
@@ -277,7 +277,7 @@ namespace solroVo.WebDevHelper.UserInterface
 			ToolStripMenuItem item = (ToolStripMenuItem) sender;
 			try
 			{
-				BarSite.EnableModelessUI( 0 );
+				BarSite.EnableModelessUI( Interop.FALSE );
 				MessageBox.Show( this,
 					(string) item.Tag,
 					BHOResources.Title,
@@ -286,7 +286,7 @@ namespace solroVo.WebDevHelper.UserInterface
 			}
 			finally
 			{
-				BarSite.EnableModelessUI( 1 );
+				BarSite.EnableModelessUI( Interop.TRUE );
 			}
 		}
 
@@ -299,13 +299,13 @@ namespace solroVo.WebDevHelper.UserInterface
 		{
 			try
 			{
-				BarSite.EnableModelessUI( 0 );
+				BarSite.EnableModelessUI( Interop.FALSE );
 				OptionsForm optionsForm = new OptionsForm( _selectedConsole.AssociatedOptions );
 				optionsForm.ShowDialog( this );
 			}
 			finally
 			{
-				BarSite.EnableModelessUI( 1 );
+				BarSite.EnableModelessUI( Interop.TRUE );
 			}
 		}
 
@@ -379,13 +379,13 @@ namespace solroVo.WebDevHelper.UserInterface
 		{
 			try
 			{
-				BarSite.EnableModelessUI( 0 );
+				BarSite.EnableModelessUI( Interop.FALSE );
 				OptionsForm optionsForm = new OptionsForm( OptionsGroup.None );
 				optionsForm.ShowDialog( this );
 			}
 			finally
 			{
-				BarSite.EnableModelessUI( 1 );
+				BarSite.EnableModelessUI( Interop.TRUE );
 			}
 		}
 
@@ -407,12 +407,12 @@ namespace solroVo.WebDevHelper.UserInterface
 			{
 				try
 				{
-					BarSite.EnableModelessUI( 0 );
+					BarSite.EnableModelessUI( Interop.FALSE );
 					ScriptTools.ScriptTasks.ShowClassBrowser( this, objectModel );
 				}
 				finally
 				{
-					BarSite.EnableModelessUI( 1 );
+					BarSite.EnableModelessUI( Interop.TRUE );
 				}
 			}
 		}
@@ -426,12 +426,12 @@ namespace solroVo.WebDevHelper.UserInterface
 		{
 			try
 			{
-				BarSite.EnableModelessUI( 0 );
+				BarSite.EnableModelessUI( Interop.FALSE );
 				ServerTools.ServerTasks.ShowCache( this, _docInfo );
 			}
 			finally
 			{
-				BarSite.EnableModelessUI( 1 );
+				BarSite.EnableModelessUI( Interop.TRUE );
 			}
 		}
 
@@ -439,12 +439,12 @@ namespace solroVo.WebDevHelper.UserInterface
 		{
 			try
 			{
-				BarSite.EnableModelessUI( 0 );
+				BarSite.EnableModelessUI( Interop.FALSE );
 				ServerTools.ServerTasks.RestartApplication( this, _docInfo );
 			}
 			finally
 			{
-				BarSite.EnableModelessUI( 1 );
+				BarSite.EnableModelessUI( Interop.TRUE );
 			}
 		}
 
@@ -463,12 +463,12 @@ namespace solroVo.WebDevHelper.UserInterface
 		{
 			try
 			{
-				BarSite.EnableModelessUI( 0 );
+				BarSite.EnableModelessUI( Interop.FALSE );
 				ServerTools.ServerTasks.ShowTrace( this, _docInfo );
 			}
 			finally
 			{
-				BarSite.EnableModelessUI( 1 );
+				BarSite.EnableModelessUI( Interop.TRUE );
 			}
 		}
 
@@ -476,7 +476,7 @@ namespace solroVo.WebDevHelper.UserInterface
 		{
 			try
 			{
-				BarSite.EnableModelessUI( 0 );
+				BarSite.EnableModelessUI( Interop.FALSE );
 				BHO.Preferences.SaveUpdateCheckDate = true;
 
 				string message =
@@ -492,7 +492,7 @@ namespace solroVo.WebDevHelper.UserInterface
 			}
 			finally
 			{
-				BarSite.EnableModelessUI( 1 );
+				BarSite.EnableModelessUI( Interop.TRUE );
 			}
 		}
 
@@ -500,12 +500,12 @@ namespace solroVo.WebDevHelper.UserInterface
 		{
 			try
 			{
-				BarSite.EnableModelessUI( 0 );
+				BarSite.EnableModelessUI( Interop.FALSE );
 				ServerTools.ServerTasks.ShowState( this, _docInfo );
 			}
 			finally
 			{
-				BarSite.EnableModelessUI( 1 );
+				BarSite.EnableModelessUI( Interop.TRUE );
 			}
 		}
 
@@ -517,7 +517,7 @@ namespace solroVo.WebDevHelper.UserInterface
 		{
 			if ( _site != null )
 			{
-				_site.UpdateFocusUI( 1 );
+				_site.UpdateFocusUI( Interop.TRUE );
 			}
 		}
 
@@ -557,7 +557,7 @@ namespace solroVo.WebDevHelper.UserInterface
 		{
 			if ( _site != null )
 			{
-				_site.UpdateFocusUI( 0 );
+				_site.UpdateFocusUI( Interop.FALSE );
 			}
 		}
 
@@ -858,7 +858,7 @@ namespace solroVo.WebDevHelper.UserInterface
 			// WM_PARENTNOTIFY
 			if ( m.Msg == 0x0210 && _site != null )
 			{
-				_site.UpdateFocusUI( 1 );
+				_site.UpdateFocusUI( Interop.TRUE );
 			}
 		}
 
@@ -891,8 +891,7 @@ namespace solroVo.WebDevHelper.UserInterface
 
 			if ( hwnd == IntPtr.Zero )
 			{
-				// E_FAIL
-				return unchecked( (int) 0x80004005 );
+				return Interop.E_FAIL;
 			}
 			else
 			{

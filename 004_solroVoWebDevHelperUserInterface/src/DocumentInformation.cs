@@ -19,7 +19,7 @@ namespace solroVo.WebDevHelper.UserInterface {
 		private string _stateData;
 		private bool _encryptedStateData;
 
-		public DocumentInformation(solroVo.WebDevHelper.Interop.IBHOUserInterfaceSite site, bool hideTraceInfo) {
+		public DocumentInformation(Interop.IBHOUserInterfaceSite site, bool hideTraceInfo) {
 			// Get the document.
 
 			int hr;
@@ -27,7 +27,7 @@ namespace solroVo.WebDevHelper.UserInterface {
 			hr = site.GetDocument(out document);
 			// If there is no document, everything stays at its default and HasInformation is
 			// false.
-			if (hr != 0 || document == null) {
+			if (hr != Interop.S_OK || document == null) {
 				return;
 			}
 
@@ -35,7 +35,7 @@ namespace solroVo.WebDevHelper.UserInterface {
 
 			string cookie;
 			hr = document.GetCookie(out cookie);
-			if (hr == 0 && !string.IsNullOrEmpty(cookie)) {
+			if (hr == Interop.S_OK && !string.IsNullOrEmpty(cookie)) {
 				// Split cookie elements.
 
 				string[] cookies = cookie.Split(';');
@@ -81,7 +81,7 @@ namespace solroVo.WebDevHelper.UserInterface {
 						// Only the return code is used here. The cookie variable is reused as a
 						// throwaway output.
 						hr = document.GetAttribute("__VIEWSTATEENCRYPTED", "value", out cookie);
-						if (hr == 0) {
+						if (hr == Interop.S_OK) {
 							_encryptedStateData = true;
 						}
 

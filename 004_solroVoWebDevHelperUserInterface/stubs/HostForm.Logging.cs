@@ -30,7 +30,7 @@ namespace solroVo.WebDevHelper.Host
 
         int Interop.IBHOUserInterfaceSite.SetHttpLogging(int fEnable)
         {
-            _httpLogging = (fEnable != 0);
+            _httpLogging = (fEnable != Interop.FALSE);
             return Interop.S_OK;
         }
 

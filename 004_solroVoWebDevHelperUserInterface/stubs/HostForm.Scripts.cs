@@ -146,7 +146,7 @@ namespace solroVo.WebDevHelper.Host
             int fContinue;
             int fDebug;
             _debugger.RaiseError(Handle, errorSource, description, new ScriptError(name, line, description, errorScript), out fContinue, out fDebug);
-            return fContinue != 0;
+            return fContinue != Interop.FALSE;
         }
 
         int Interop.IBHOUserInterfaceSite.CanDebug(out int fDebuggable)

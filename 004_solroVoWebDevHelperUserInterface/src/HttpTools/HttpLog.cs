@@ -192,7 +192,7 @@ namespace solroVo.WebDevHelper.UserInterface.HttpTools {
 					}
 					catch (Exception) {
 						// A URL that cannot be parsed returns E_INVALIDARG and creates no item.
-						return unchecked((int)0x80070057);
+						return Interop.E_INVALIDARG;
 					}
 				}
 				else
@@ -213,7 +213,7 @@ namespace solroVo.WebDevHelper.UserInterface.HttpTools {
 				if (isSkipped) {
 					// S_FALSE tells the caller the URL was filtered out and that ppLogItem is
 					// null.
-					return 1 /* S_FALSE */;
+					return Interop.S_FALSE;
 				}
 			}
 
@@ -225,7 +225,7 @@ namespace solroVo.WebDevHelper.UserInterface.HttpTools {
 			}
 			Log.Add(item);
 			ppLogItem = item;
-			return 0 /* S_OK */;
+			return Interop.S_OK;
 		}
 
 		#endregion

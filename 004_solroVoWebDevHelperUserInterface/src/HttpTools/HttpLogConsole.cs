@@ -38,9 +38,9 @@ namespace solroVo.WebDevHelper.UserInterface.HttpTools
             {
                 int enabled;
                 Site.GetHttpLogging(out enabled);
-                return enabled != 0;
+                return enabled != Interop.FALSE;
             }
-            set { Site.SetHttpLogging(value ? 1 : 0); }
+            set { Site.SetHttpLogging(value ? Interop.TRUE : Interop.FALSE); }
         }
 
         public override string EnabledText

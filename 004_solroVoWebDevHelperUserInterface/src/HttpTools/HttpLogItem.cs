@@ -10,7 +10,7 @@ namespace solroVo.WebDevHelper.UserInterface.HttpTools {
 	/// Holds one captured HTTP exchange, filled in by native callbacks through the interop
 	/// interface.
 	/// </summary>
-	internal sealed class HttpLogItem : solroVo.WebDevHelper.Interop.IBHOHttpLogItem {
+	internal sealed class HttpLogItem : Interop.IBHOHttpLogItem {
 		private string _url;
 		private string _requestHeaderText;
 		private string _responseHeaderText;
@@ -207,18 +207,18 @@ namespace solroVo.WebDevHelper.UserInterface.HttpTools {
 
 		int Interop.IBHOHttpLogItem.Start() {
 			_startTime = DateTime.Now;
-			return 0;
+			return Interop.S_OK;
 		}
 
 		int Interop.IBHOHttpLogItem.Connect() {
 			_connectTime = DateTime.Now;
-			return 0;
+			return Interop.S_OK;
 		}
 
 		int Interop.IBHOHttpLogItem.Complete() {
 			_completeTime = DateTime.Now;
 			HttpLog.OnLogComplete(this);
-			return 0;
+			return Interop.S_OK;
 		}
 
 		/// <summary>
@@ -229,12 +229,12 @@ namespace solroVo.WebDevHelper.UserInterface.HttpTools {
 			_responseHeaderText = szResponseHeaders;
 			_statusCode = dwStatusCode;
 
-			return 0;
+			return Interop.S_OK;
 		}
 
 		int Interop.IBHOHttpLogItem.AddRequestData(IntPtr pData, int cbData) {
 			_requestData = Marshal.PtrToStringAnsi(pData, cbData);
-			return 0;
+			return Interop.S_OK;
 		}
 
 		int Interop.IBHOHttpLogItem.AddResponseData(IntPtr pData, int cbData) {
@@ -303,7 +303,7 @@ namespace solroVo.WebDevHelper.UserInterface.HttpTools {
 			}
 			catch (Exception) { }
 
-			return 0;
+			return Interop.S_OK;
 		}
 	}
 }

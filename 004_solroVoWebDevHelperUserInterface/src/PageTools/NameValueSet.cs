@@ -41,15 +41,15 @@ namespace solroVo.WebDevHelper.UserInterface.PageTools
             {
                 // A repeated name overwrites the earlier value.
                 _itemTable[bstrName] = bstrValue;
-                if (fSpecified != 0)
+                if (fSpecified != Interop.FALSE)
                 {
                     // Only the key matters here. The value is a placeholder so that IsSpecified
                     // can use Contains.
                     _specifiedNames[bstrName] = string.Empty;
                 }
             }
-            // 0 is returned for every call, including names that were skipped.
-            return 0;
+            // S_OK is returned for every call, including names that were skipped.
+            return Interop.S_OK;
         }
     }
 }

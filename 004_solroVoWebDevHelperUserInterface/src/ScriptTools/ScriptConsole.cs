@@ -25,7 +25,7 @@ namespace solroVo.WebDevHelper.UserInterface.ScriptTools
             {
                 int debugging;
                 Site.IsDebugging(out debugging);
-                return debugging != 0;
+                return debugging != Interop.FALSE;
             }
             set
             {
@@ -56,7 +56,7 @@ namespace solroVo.WebDevHelper.UserInterface.ScriptTools
             {
                 int debuggable;
                 Site.CanDebug(out debuggable);
-                return debuggable != 0;
+                return debuggable != Interop.FALSE;
             }
         }
 
