@@ -68,9 +68,9 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks {
 				// The delegate is pinned in a GC handle because native code keeps calling it; if
 				// it were collected, the hook would call into freed memory.
 				_mouseHookRoot = GCHandle.Alloc(hookProc);
-				// Hook type 7 is WH_MOUSE and is scoped to the current thread, so it only sees
-				// mouse messages for this UI thread.
-				_mouseHookHandle = NativeMethods.SetWindowsHookEx(7, hookProc, NativeMethods.NullHandleRef, NativeMethods.GetCurrentThreadId());
+				// The WH_MOUSE hook is scoped to the current thread, so it only sees mouse
+				// messages for this UI thread.
+				_mouseHookHandle = NativeMethods.SetWindowsHookEx(NativeMethods.WH_MOUSE, hookProc, NativeMethods.NullHandleRef, NativeMethods.GetCurrentThreadId());
 			}
 		}
 

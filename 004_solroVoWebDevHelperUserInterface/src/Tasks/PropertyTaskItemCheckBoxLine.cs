@@ -38,7 +38,7 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks
 			{
 				// The 26-pixel offset indents the checkbox from the line's left edge. The width
 				// passed in is not reduced by it.
-				_checkBox.Location = new Point(left + 26, top);
+				_checkBox.Location = new Point(left + TaskPanel.ImageChannelWidth, top);
 				_checkBox.Size = size;
 			}
             return size;

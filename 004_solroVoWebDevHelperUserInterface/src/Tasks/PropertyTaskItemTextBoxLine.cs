@@ -110,14 +110,14 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks {
 		internal int GetEditXPos() {
 			// Indent of 26, label width limited to 125, then a 5-pixel gap; an 80-pixel label
 			// gives 111.
-			return 26 + _label.GetPreferredSize(new Size(125, int.MaxValue)).Width + 5;
+			return TaskPanel.ImageChannelWidth + _label.GetPreferredSize(new Size(TaskPanel.EditControlLabelMaxWidth, int.MaxValue)).Width + TaskPanel.EditControlLabelEditControlPadding;
 		}
 
 		public override Size LayoutControls(int left, int top, int width, bool measureOnly) {
 			// measure subcontrols and get size of line
 
 			Size textBoxSize;
-			textBoxSize = _textBox.GetPreferredSize(new Size(width - 26, int.MaxValue));
+			textBoxSize = _textBox.GetPreferredSize(new Size(width - TaskPanel.ImageChannelWidth, int.MaxValue));
 
 			Size labelSize;
 
@@ -127,7 +127,7 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks {
 
 				labelHeight = labelSize.Height;
 			} else {
-				labelSize = _label.GetPreferredSize(new Size(125, int.MaxValue));
+				labelSize = _label.GetPreferredSize(new Size(TaskPanel.EditControlLabelMaxWidth, int.MaxValue));
 			}
 
 			int totalHeight = 0;
@@ -160,7 +160,7 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks {
 				_editControl.BringToFront();
 
 				// position label
-				_label.Location = new Point(left + 26, top);
+				_label.Location = new Point(left + TaskPanel.ImageChannelWidth, top);
 				if (CanWrap) {
 					_label.Size = new Size(labelSize.Width, labelSize.Height);
 				} else {

@@ -28,10 +28,10 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks {
 		public override Size LayoutControls(int left, int top, int width, bool measureOnly) {
 			// Calculate label size.
 
-			Size labelSize = _label.GetPreferredSize(new Size(width - 26, int.MaxValue));
+			Size labelSize = _label.GetPreferredSize(new Size(width - TaskPanel.ImageChannelWidth, int.MaxValue));
 
 			// Lines are at least 20 pixels high, or taller if the text or image needs it.
-			int height = Math.Max(20, labelSize.Height + 2);
+			int height = Math.Max(TaskPanel.ImageHeight, labelSize.Height + 2);
 
 			if (_image != null)
 			{
@@ -41,7 +41,7 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks {
 			// Calculate label bounds.
 
 			if (!measureOnly) {
-				_label.Location = new Point(left + 26, top);
+				_label.Location = new Point(left + TaskPanel.ImageChannelWidth, top);
 				_label.Width = labelSize.Width;
 				_label.Height = height;
 				_label.BringToFront();
@@ -49,7 +49,7 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks {
 
 			// Return total size.
 
-			return new Size(labelSize.Width + 26, height);
+			return new Size(labelSize.Width + TaskPanel.ImageChannelWidth, height);
 		}
 
 		private void OnParentControlFontChanged(object sender, EventArgs e) {
@@ -63,7 +63,7 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks {
 			if (_image != null)
 			{
 				// The image is centered vertically in the line.
-				g.DrawImage(_image, new Point(5, (lineHeight - _image.Height) / 2));
+				g.DrawImage(_image, new Point(TaskPanel.ImageChannelNearPadding, (lineHeight - _image.Height) / 2));
 			}
 		}
 
