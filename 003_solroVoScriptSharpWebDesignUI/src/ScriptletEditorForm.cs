@@ -563,11 +563,9 @@ namespace solroVo.ScriptSharp.Web.Design.UI {
             
             public ErrorListViewItem(string error) {
                 string location = null;
-                bool warning = false;
 
                 // 8 is the length of "Warning:", so only the text after the prefix is kept.
                 if (error.StartsWith("Warning:")) {
-                    warning = true;
                     error = error.Substring(8);
                 }
 

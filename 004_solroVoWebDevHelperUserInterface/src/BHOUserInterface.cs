@@ -881,8 +881,7 @@ namespace solroVo.WebDevHelper.UserInterface
 
 				// Reading Handle creates the window through CreateParams, which is why _hwndParent
 				// must be set before this line.
-				IntPtr handle = this.Handle;
-				hwnd = handle;
+				hwnd = this.Handle;
 
 			}
 			catch ( Exception )

@@ -302,8 +302,6 @@ namespace solroVo.WebDevHelper.UserInterface.HttpTools
             ListView listView = (ListView)Console;
             if (listView.SelectedItems.Count > 0)
             {
-                ListViewItem listViewItem = listView.SelectedItems[0];
-                HttpLogItem logItem = (HttpLogItem)listViewItem.Tag;
                 using (HttpLogForm form = new HttpLogForm(listView))
                 {
                     form.ShowDialog(Bar);

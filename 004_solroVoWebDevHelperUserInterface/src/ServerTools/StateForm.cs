@@ -557,7 +557,7 @@ Click Yes to visit my blog topics around view state.";
     }
 
     private void ProcessTokenList(TreeNode parentNode, ICollection tokens) {
-      foreach (TokenInfo info in (ICollection)tokens) {
+      foreach (TokenInfo info in tokens) {
         TreeNode node = new TreeNode(info.Text, (int)info.Type, (int)info.Type);
 
         string tip = "Token Size: " + info.Size;

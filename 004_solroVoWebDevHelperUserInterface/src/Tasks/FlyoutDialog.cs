@@ -153,7 +153,7 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks {
 						Control otherControl = Control.FromHandle(m.LParam);
 						// The flyout stays open when focus moves to the parent's top-level window
 						// or any control inside it, and closes when focus goes anywhere else.
-						if (_parentControl.TopLevelControl != null && !_parentControl.TopLevelControl.Contains(otherControl) && otherControl != (Control)_parentControl.TopLevelControl) {
+						if (_parentControl.TopLevelControl != null && !_parentControl.TopLevelControl.Contains(otherControl) && otherControl != _parentControl.TopLevelControl) {
 							this.Close();
 							return;
 						}

@@ -279,7 +279,7 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks
 						TaskItemLine line = _lines[i];
 
 						if (line.IsInCollapsedGroup == false) {
-							int lineHeight = (int) _lineHeights[i];
+							int lineHeight = _lineHeights[i];
 
 							// Lines that end above the clip area are skipped; the loop stops once
 							// past its bottom.
