@@ -220,7 +220,7 @@ namespace solroVo.WebDevHelper.UserInterface.ServerTools {
 
 		#endregion
 
-		#region Contructors
+		#region Constructors
 
 		/// <summary>Initializes a new instance of the CacheForm class.</summary>
 		public CacheForm(DocumentInformation docInfo) {

@@ -138,7 +138,7 @@ namespace solroVo.WebDevHelper.UserInterface.ServerTools {
 
 			SerializerBinaryReader reader = new SerializerBinaryReader(memoryStream);
 
-			// Start incomming string reference in-sync with serializer.
+			// Start incoming string reference in-sync with serializer.
 			_typeList = new ArrayList();
 			// need to load the known types into the deserialization type lookup table to get indices in sync with the serializer
 			for (int i = 0; i < KnownTypes.Length; i++) {
@@ -202,25 +202,25 @@ namespace solroVo.WebDevHelper.UserInterface.ServerTools {
 			byte token = reader.ReadByte();
 			if (token == Token_TypeRef) {
 				// Type name is referenced from the type list.
-				TokenInfo td = new TokenInfo( TokenType.ControlToken, "Type Reference");
+				TokenInfo tokenTypeRef = new TokenInfo( TokenType.ControlToken, "Type Reference");
 
 				int indexReferencedType = reader.ReadEncodedInt32();
 				// An index past the types added so far throws ArgumentOutOfRangeException.
 				string typeName = (string) _typeList[indexReferencedType];
 				// The size counts only the 7 bit encoded index. The type token byte is counted by
 				// the parent node's default size of 1.
-				td.AddToken( new TokenInfo( TokenType.ControlToken, "Index: " + indexReferencedType + " -> " + typeName, GetSize(indexReferencedType)));
-				return td;
+				tokenTypeRef.AddToken( new TokenInfo( TokenType.ControlToken, "Index: " + indexReferencedType + " -> " + typeName, GetSize(indexReferencedType)));
+				return tokenTypeRef;
 			} else {
-				// Type token is either TokenType.TypeRefAdd or TokenType.TypeRefAddLocal
+				// Type token is either Token_TypeRefAdd or Token_TypeRefAddLocal
 
-				TokenInfo ta = new TokenInfo( TokenType.ControlToken, token == Token_TypeRefAddLocal ? "System.Web Type Add" : "Type Add");
+				TokenInfo tokenTypeAdd = new TokenInfo( TokenType.ControlToken, token == Token_TypeRefAddLocal ? "System.Web Type Add" : "Type Add");
 
 				string typeName = reader.ReadString();
-				ta.AddToken( new TokenInfo( TokenType.ContentToken, "Name: " + typeName, GetSize(typeName)));
+				tokenTypeAdd.AddToken( new TokenInfo( TokenType.ContentToken, "Name: " + typeName, GetSize(typeName)));
 				// Add the type name string to the type list for later Type.Ref references.
 				AddDeserializationTypeReference(typeName);
-				return ta;
+				return tokenTypeAdd;
 			}
 		}
 
@@ -386,9 +386,9 @@ namespace solroVo.WebDevHelper.UserInterface.ServerTools {
 				}
 
 			case Token_Color: {
-					TokenInfo tokenTypeAdd = new TokenInfo( TokenType.ControlToken, "Color");
-					tokenTypeAdd.AddToken( new TokenInfo( TokenType.ContentToken, "ARGB: " + reader.ReadInt32(), 4));
-					return tokenTypeAdd;
+					TokenInfo tokenColor = new TokenInfo( TokenType.ControlToken, "Color");
+					tokenColor.AddToken( new TokenInfo( TokenType.ContentToken, "ARGB: " + reader.ReadInt32(), 4));
+					return tokenColor;
 				}
 
 			case Token_EmptyColor:

@@ -20,7 +20,7 @@ namespace solroVo.WebDevHelper.UserInterface.ServerTools {
 
 		#endregion
 
-		#region Contructors
+		#region Constructors
 
 		/// <summary>Initializes a new instance of the TraceForm class.</summary>
 		/// <param name="traceData">The markup of the page's trace block.</param>

@@ -213,13 +213,13 @@ namespace solroVo.WebDevHelper.UserInterface.Tasks
 
 				if (AutoScroll == true) {
 					AutoScrollMinSize = proposedSize;
-					bool _vscroll = VerticalScroll.Visible;
+					bool verticalScrollVisible = VerticalScroll.Visible;
 
 					base.OnLayout (levent);
 					
 					// Showing or hiding the vertical scrollbar changes the usable width, so layout
 					// runs again with the new width.
-					if (_vscroll != VerticalScroll.Visible) {
+					if (verticalScrollVisible != VerticalScroll.Visible) {
 						DoLayout (Size, false);
 					}
 					
