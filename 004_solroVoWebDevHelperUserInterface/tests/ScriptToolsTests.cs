@@ -8,7 +8,7 @@ namespace solroVo.WebDevHelper.UserInterface.Tests
 {
     public class ScriptToolsTests
     {
-        // W4: the console's Execute task hands the edit box's text to the site; debugger output
+        // The console's Execute task hands the edit box's text to the site; debugger output
         // and an error reach the console, output written before the console was shown too.
         [Fact]
         public void ConsoleExecutesScriptAndShowsDebuggerOutput()
@@ -59,7 +59,7 @@ namespace solroVo.WebDevHelper.UserInterface.Tests
             public string Missing { get { throw new InvalidOperationException("not set"); } }
         }
 
-        // W5: the root's members show with their kinds and values; a child object's members are
+        // The root's members show with their kinds and values; a child object's members are
         // read when it is expanded; a member that fails to read shows why.
         [Fact]
         public void ClassBrowserShowsMembersAndExpandsChildren()
